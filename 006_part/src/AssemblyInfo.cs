@@ -1,0 +1,5 @@
+internal static class AssemblyInfo {
+  public const string Name = "Selraren.Interop";
+  public const string VersionString = "0.10";
+  public const string Suffix = "-netfx4.0";
+}
