@@ -229,8 +229,8 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
 
                   var left = (*(short*)ptr) * volume;
                   var right = (*(short*)(ptr + sizeof(short))) * volume;
-                  var left_ = (ushort)left;
-                  var right_ = (ushort)right;
+                  var left_ = (ushort)(short)left;
+                  var right_ = (ushort)(short)right;
 
                   *(ptr++) = (byte)((left_ >> (sizeof(byte) * 0)) & 0xff);
                   *(ptr++) = (byte)((left_ >> 8) & 0xff);

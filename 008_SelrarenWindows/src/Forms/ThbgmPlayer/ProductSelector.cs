@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using Selraren.Formats.Thbgm;
 using Selraren.IO;
-using Selraren.Windows.Forms.ComponentModel;
 
 namespace Selraren.Windows.Forms.ThbgmPlayer {
   /// <summary>
