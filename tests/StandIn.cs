@@ -44,6 +44,23 @@ namespace Selraren.Tests {
       return path;
     }
 
+    /// <summary>
+    /// Runs the form's messages until the condition holds, or for at most the time given.
+    /// </summary>
+    public static bool PumpUntil(Func<bool> condition, double seconds = 15)
+    {
+      var waited = Stopwatch.StartNew();
+
+      while (!condition()) {
+        if (TimeSpan.FromSeconds(seconds) < waited.Elapsed)
+          return false;
+        System.Windows.Forms.Application.DoEvents();
+        System.Threading.Thread.Sleep(20);
+      }
+
+      return true;
+    }
+
     private static string FindRoot()
     {
       var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
