@@ -25,7 +25,7 @@ namespace Selraren.Tests {
     /// <summary>
     /// Plays data to the stand-in device; returns what reached PCM_OUT and how often PlayDone came.
     /// </summary>
-    private static byte[] Play(byte[] data, Action<PcmStreamPlayer, MemoryStream> whilePlaying, out int playDone, int volume = 100)
+    private static byte[] Play(byte[] data, Action<PcmStreamPlayer, MemoryStream> whilePlaying, out int playDone, int volume = 100, bool repeat = false)
     {
       var output = StandIn.NewPcmOut();
       var player = PcmStreamPlayer.Create();
@@ -39,7 +39,7 @@ namespace Selraren.Tests {
       player.Volume = volume;
 
       var stream = new MemoryStream(data);
-      player.PlayAsync(stream, format, false);
+      player.PlayAsync(stream, format, repeat);
       Assert.True(player.Playing);
 
       if (whilePlaying != null)
@@ -139,10 +139,9 @@ namespace Selraren.Tests {
       var data = Noise(35280);
       int playDone;
       var output = Play(data, (player, stream) => {
-        player.Repeat = true;
         Thread.Sleep(500);
         player.Repeat = false;
-      }, out playDone);
+      }, out playDone, 100, true);
 
       Assert.True(2 * data.Length <= output.Length);
       Assert.Equal(0, output.Length % data.Length);

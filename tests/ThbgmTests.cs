@@ -48,6 +48,13 @@ namespace Selraren.Tests {
         Assert.Equal(352800, t.RepeatLength);
         Assert.Equal(4, t.StreamFormat.BlockAlign);
       });
+
+      // The track's own WAV is opened beside the chosen one; its data starts after the header.
+      using (var stream = tracks[2].GetStream<BgmStream>(StandIn.Th06Wave(2), 0)) {
+        var intro = new byte[stream.Length];
+        Assert.Equal(176400, stream.Read(intro, 0, intro.Length));
+        Assert.Equal(File.ReadAllBytes(StandIn.Th06Wave(3)).Skip(44).Take(176400), intro);
+      }
     }
 
     [Fact]
