@@ -106,25 +106,33 @@ namespace Selraren.Tests {
     [Fact]
     public void EffectEditorAndItsEffectFollowEachOther()
     {
+      using (var form = new Form())
       using (var editor = new EffectEditor()) {
+        form.Controls.Add(editor);
+        form.Show();
         var effect = Effect.CreateDefault(LongTrack());
         editor.Effect = effect;
         var fadingStart = Find<TimeSpanUpDown>(editor, "timeSpanUpDownFadingStart");
+        var fadingLength = Find<TimeSpanUpDown>(editor, "timeSpanUpDownFadingLength");
 
         Assert.Equal(TimeSpan.FromSeconds(130), fadingStart.Value);
         fadingStart.Value = TimeSpan.FromSeconds(7);
         Assert.Equal(TimeSpan.FromSeconds(7), effect.FadingStart);
 
         effect.FadingLength = TimeSpan.FromSeconds(3);
-        Assert.Equal(TimeSpan.FromSeconds(3), Find<TimeSpanUpDown>(editor, "timeSpanUpDownFadingLength").Value);
+        Assert.Equal(TimeSpan.FromSeconds(3), fadingLength.Value);
         Assert.Equal("0:00:10.000", Find<Label>(editor, "labelTotalLength").Text);
 
-        fadingStart.Text = "1:02:03.5";
-        Assert.Equal(new TimeSpan(0, 1, 2, 3, 500), fadingStart.Value);
+        // Typed into the field's text box, then left for another field, as with Tab.
+        var typing = fadingStart.Controls.OfType<TextBox>().Single();
+        typing.Focus();
+        typing.Text = "1:02:03.5";
+        fadingLength.Focus();
         Assert.Equal(new TimeSpan(0, 1, 2, 3, 500), effect.FadingStart);
 
-        fadingStart.Text = "soon";
-        Assert.Equal(new TimeSpan(0, 1, 2, 3, 500), fadingStart.Value);
+        typing.Focus();
+        typing.Text = "soon";
+        fadingLength.Focus();
         Assert.Equal("1:02:03.500", fadingStart.Text);
         Assert.Equal(new TimeSpan(0, 1, 2, 3, 500), effect.FadingStart);
       }

@@ -122,6 +122,18 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
       }
     }
 
+    /// <summary>
+    /// Takes in the text that the user typed when the focus leaves: Mono's UpDownBase does that
+    /// on Enter only.
+    /// </summary>
+    protected override void OnLostFocus(EventArgs e)
+    {
+      base.OnLostFocus(e);
+
+      if (this.UserEdit)
+        ValidateEditText();
+    }
+
     protected override void UpdateEditText()
     {
       this.Text = this.timeSpanToStringConverter(this.value);
