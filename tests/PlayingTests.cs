@@ -109,6 +109,11 @@ namespace Selraren.Tests {
         form.Controls.Add(withSource);
         form.Controls.Add(withoutSource);
         form.Show();
+
+        // At the default zoom a second is two pixels: the 1 s fade start's 9 px handle is at 16 + 2 - 4.
+        withoutSource.Track = ShortTrack();
+        Assert.Equal(14, withoutSource.Controls.Cast<Control>().Where(c => c.Size == new Size(9, 9)).Min(c => c.Left));
+
         withSource.ZoomScale = WaveFormView.ZoomScaleMax;
         withoutSource.ZoomScale = WaveFormView.ZoomScaleMax;
         withSource.BgmSourcePath = StandIn.Th07Dat;
@@ -119,6 +124,18 @@ namespace Selraren.Tests {
         Assert.True(StandIn.PumpUntil(() => {
           using (Bitmap a = Draw(withSource), b = Draw(withoutSource))
             return Enumerable.Range(20, 40).Any(x => a.GetPixel(x, 46) != b.GetPixel(x, 46));
+        }));
+
+        // Full level until 17 s, then silence: at 32 px/s the waveform reaches x = 16 + 544.
+        foreach (var view in new[] {withSource, withoutSource}) {
+          var track = new Track(ThbgmTests.Th07Track(0));
+          track.Effect.SetLength(TimeSpan.FromSeconds(16), TimeSpan.FromSeconds(1), TimeSpan.FromSeconds(1));
+          track.Effect.SetFadingCurve(FadingCurveType.None, false);
+          view.Track = track;
+        }
+        Assert.True(StandIn.PumpUntil(() => {
+          using (Bitmap a = Draw(withSource), b = Draw(withoutSource))
+            return Enumerable.Range(553, 5).All(x => a.GetPixel(x, 46) != b.GetPixel(x, 46));
         }));
 
         withSource.SeekBarMoved += (sender, e) => e.Cancel = true;

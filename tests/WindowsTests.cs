@@ -82,9 +82,16 @@ namespace Selraren.Tests {
         Assert.Equal("0:00.000", all.SubItems[2].Text);
         list.CheckAll();
         Assert.All(list.Tracks, t => Assert.True(t.Checked));
+        Assert.True(new TrackListViewItem(list.Tracks[0]).Checked);
 
         list.Tracks[0].Effect.FadingLength = TimeSpan.FromSeconds(4);
         Assert.Equal("(various)", all.SubItems[5].Text);
+
+        // A copy's own edits make it dirty.
+        var copy = list.Tracks[0].Clone();
+        copy.ClearDirty();
+        copy.Effect.FadingLength = TimeSpan.FromSeconds(5);
+        Assert.True(copy.IsDirty);
 
         list.ClickSubItem(1, 2);
         var totalLength = list.Controls.OfType<TimeSpanUpDown>().Single();
@@ -135,6 +142,14 @@ namespace Selraren.Tests {
         fadingLength.Focus();
         Assert.Equal("1:02:03.500", fadingStart.Text);
         Assert.Equal(new TimeSpan(0, 1, 2, 3, 500), effect.FadingStart);
+
+        // 50 lies beyond Linear's range: choosing Linear, then Exponential again, keeps it.
+        var curve = Find<FadingCurveTypeDropDownList>(editor, "fadingCurveTypeDropDownList");
+        curve.SelectedItem = FadingCurveType.Exponential;
+        Find<NumericUpDown>(editor, "numericUpDownFadingCurveCoefficient").Value = 50;
+        curve.SelectedItem = FadingCurveType.Linear;
+        curve.SelectedItem = FadingCurveType.Exponential;
+        Assert.Equal(50, effect.FadingCurveCoefficient);
       }
     }
 
@@ -176,6 +191,9 @@ namespace Selraren.Tests {
       Assert.Equal(TimeSpan.FromSeconds(25), effect.TotalLength);
 
       Assert.Throws<FormatException>(() => Effect.StringToTimeSpanConverter("1:02:03:04"));
+
+      effect.SetFadingCurve(FadingCurveType.Exponential, 500, false);
+      Assert.Equal(500, effect.FadingCurveCoefficient);
     }
   }
 }

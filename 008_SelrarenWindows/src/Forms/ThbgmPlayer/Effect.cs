@@ -323,8 +323,11 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
     {
       this.FadingCurveType = newCurveType;
 
-      if (!roundCoefficientToAppropriateRange)
+      // Without rounding the coefficient is stored as given.
+      if (!roundCoefficientToAppropriateRange) {
+        this.FadingCurveCoefficient = newCurveCoefficient;
         return;
+      }
 
       // Only curves that use a coefficient are clamped. None and Linear leave the stored
       // coefficient as it was.

@@ -67,8 +67,10 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
           true
         );
 
-        numericUpDownFadingCurveCoefficient.Value = (decimal)effect.FadingCurveCoefficient;
+        // The range goes first and the shown value is clamped into it, because NumericUpDown.Value
+        // throws outside Minimum..Maximum. None and Linear keep a coefficient beyond their range.
         UpdateFadingCurveCoefficientRange(effect.FadingCurveType);
+        numericUpDownFadingCurveCoefficient.Value = Math.Min(Math.Max((decimal)effect.FadingCurveCoefficient, numericUpDownFadingCurveCoefficient.Minimum), numericUpDownFadingCurveCoefficient.Maximum);
 
         updatingEffectProperty = false;
       };
@@ -228,6 +230,9 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
       if (disposing && (components != null)) {
         components.Dispose();
       }
+      // The effect can outlive this editor, so it lets go of the editor's handler.
+      if (disposing && effect != null)
+        effect.PropertyChanged -= Effect_PropertyChanged;
       base.Dispose(disposing);
     }
 

@@ -426,8 +426,8 @@ namespace Selraren.Windows.Forms.ThbgmPlayer
 
     /// <summary>
     /// Does nothing without a track. The buttons are set before the stream opens and put back if
-    /// GetStream throws ArgumentException; FileNotFoundException reaches the caller with them left
-    /// in the playing state.
+    /// GetStream throws ArgumentException or FileNotFoundException; FileNotFoundException then
+    /// reaches the caller.
     /// </summary>
     public void Play()
     {
@@ -440,10 +440,15 @@ namespace Selraren.Windows.Forms.ThbgmPlayer
       buttonStop.Enabled = true;
 
       try {
-        // The stream from the previous Play is not closed here.
+        // The stream from the previous Play is closed once its playing has stopped.
+        player.Stop();
+        if (stream != null)
+          stream.Close();
         stream = track.GetStream(this.BgmSourcePath);
       }
       catch (FileNotFoundException) {
+        buttonPlay.Image = imageButtonPlay;
+        buttonStop.Enabled = false;
         throw;
       }
       catch (ArgumentException) {

@@ -162,8 +162,9 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
         // With an empty box, the product's installed or default path is used, or the current
         // directory when no product is selected.
         if (string.IsNullOrEmpty(path)) {
+          // The trailing separator makes GetDirectoryName below give the current directory itself.
           if (this.SelectedProduct == null)
-            path = Environment.CurrentDirectory;
+            path = Environment.CurrentDirectory + System.IO.Path.DirectorySeparatorChar;
           else
             path = this.SelectedProduct.InstalledOrDefaultBgmSourcePath;
         }

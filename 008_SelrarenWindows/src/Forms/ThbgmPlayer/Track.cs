@@ -53,6 +53,10 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
 
       // The effect is cloned so that edits to the copy do not change the original.
       result.Effect = this.Effect.Clone();
+      // The cloned effect has no handlers, so the copy listens to it as the constructor does.
+      result.Effect.PropertyChanged += (e, m) => {
+        result.IsDirty = true;
+      };
 
       return result;
     }

@@ -25,8 +25,8 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
         track = value;
         track.Effect.PropertyChanged += Effect_PropertyChanged;
 
-        // Requires the item to already be in a ListView, because UpdateSubItems reads
-        // ListView.Columns.
+        // Sub-items are filled only when the item is already in a ListView, because
+        // UpdateSubItems reads ListView.Columns.
         UpdateSubItems ();
       }
     }
@@ -45,14 +45,14 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
 
     protected virtual void UpdateSubItems ()
     {
-      // resize
-      if (SubItems.Count != ListView.Columns.Count) {
+      // resize; a row not yet in a list view has no columns to fill
+      if (ListView != null && SubItems.Count != ListView.Columns.Count) {
         SubItems.Clear ();
         for (int i = 0; i < ListView.Columns.Count; i++)
           SubItems.Add (string.Empty);
       }
 
-      for (int i = 0; i < ListView.Columns.Count; i++)
+      for (int i = 0; ListView != null && i < ListView.Columns.Count; i++)
         SubItems[i].Text = GetSubItemText (ListView.Columns[i] as TrackListViewColumnHeader);
 
       // Re-syncs the check box from the track, so an Effect change also restores the track's own

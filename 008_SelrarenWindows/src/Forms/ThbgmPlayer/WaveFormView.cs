@@ -287,13 +287,14 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
                 rightMax = rightSample;
             }
 
-            // Only every 32nd sample frame is read: 1 frame consumed plus 31 skipped, and 124
-            // bytes skipped is 31 frames of 4 bytes (two 16-bit channels). This assumes 16-bit
-            // stereo data.
-            i += 31;
+            // Only every 32nd sample frame is read: 1 frame consumed plus up to 31 skipped, fewer
+            // at the part's end so that a part consumes exactly samplesPerWaveFormPart frames. A
+            // frame is 4 bytes (two 16-bit channels). This assumes 16-bit stereo data.
+            var skip = Math.Min(31, samplesPerWaveFormPart - i - 1);
+            i += skip;
             // Seeking past the end is allowed on a seekable stream; the next ReadInt16 then throws
             // EndOfStreamException, which ends the part.
-            reader.BaseStream.Position += 124;
+            reader.BaseStream.Position += skip * 4;
           }
 
           // Peaks are normalized to 0..1 by 32767; a sample of -32768 gives a value just above 1.
@@ -302,8 +303,9 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
 
           availableWaveFormLength++;
           // Keeps modifiedWaveFormPoint in step with progress so Refresh, which re-reads from that
-          // point, resumes after what has already been read.
-          modifiedWaveFormPoint = availableWaveFormLength;
+          // point, resumes after what has already been read. A stale point that the UI thread has
+          // lowered it to meanwhile is kept.
+          Interlocked.CompareExchange(ref modifiedWaveFormPoint, availableWaveFormLength, availableWaveFormLength - 1);
         }
         while (reader.BaseStream.Length > reader.BaseStream.Position && totalWaveFormLength > availableWaveFormLength);
       }
@@ -405,7 +407,7 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
 
     public bool SeekBarAutoTracking { get; set; }
 
-    private float PixelsPerSecondScale = 1;
+    private float PixelsPerSecondScale = (float)Math.Pow(2, ZoomScaleDefault);
     private int zoomScale = ZoomScaleDefault;
 
     private float OffsetInPixels
