@@ -70,16 +70,16 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
       // overwritten.
       this.fadingCurveTypeDropDownList.SelectedItem = fadingCurveType;
 
-      var @decimal = (decimal)fadingCurveCoefficient;
+      var coefficient = (decimal)fadingCurveCoefficient;
 
       // NumericUpDown.Value throws when outside Minimum..Maximum, so the value is clamped to the
       // current type's range. For example, with a maximum of 20, a coefficient of 35 becomes 20.
-      if (this.numericUpDownFadingCurveCoefficient.Maximum < @decimal)
+      if (this.numericUpDownFadingCurveCoefficient.Maximum < coefficient)
         this.numericUpDownFadingCurveCoefficient.Value = this.numericUpDownFadingCurveCoefficient.Maximum;
-      else if (this.numericUpDownFadingCurveCoefficient.Minimum > @decimal)
+      else if (this.numericUpDownFadingCurveCoefficient.Minimum > coefficient)
         this.numericUpDownFadingCurveCoefficient.Value = this.numericUpDownFadingCurveCoefficient.Minimum;
       else
-        this.numericUpDownFadingCurveCoefficient.Value = @decimal;
+        this.numericUpDownFadingCurveCoefficient.Value = coefficient;
     }
 
     private class FadingOffsetDropDownList : FormattingDropDownList<int>

@@ -229,13 +229,13 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
 
                   var left = (*(short*)ptr) * volume;
                   var right = (*(short*)(ptr + sizeof(short))) * volume;
-                  var left_ = (ushort)(short)left;
-                  var right_ = (ushort)(short)right;
+                  var leftSample = (ushort)(short)left;
+                  var rightSample = (ushort)(short)right;
 
-                  *(ptr++) = (byte)((left_ >> (sizeof(byte) * 0)) & 0xff);
-                  *(ptr++) = (byte)((left_ >> 8) & 0xff);
-                  *(ptr++) = (byte)((right_ >> (sizeof(byte) * 0)) & 0xff);
-                  *(ptr++) = (byte)((right_ >> 8) & 0xff);
+                  *(ptr++) = (byte)((leftSample >> (sizeof(byte) * 0)) & 0xff);
+                  *(ptr++) = (byte)((leftSample >> 8) & 0xff);
+                  *(ptr++) = (byte)((rightSample >> (sizeof(byte) * 0)) & 0xff);
+                  *(ptr++) = (byte)((rightSample >> 8) & 0xff);
 
                   loopedOffset += sizeof(short) * 2;
                 }

@@ -421,7 +421,7 @@ namespace Selraren.Windows.Forms.ThbgmPlayer
     private void SetVolumeToolTip()
     {
       // "P0" prints the 0..1 ratio as a whole percent, so 0.75 reads 75 %.
-      this.toolTipVolume.SetToolTip(this.trackBarVolume, this.GetVolumeInPercent().ToString("P0"));
+      this.toolTipVolume.SetToolTip(this.trackBarVolume, this.GetVolumeRatio().ToString("P0"));
     }
 
     /// <summary>
@@ -501,7 +501,7 @@ namespace Selraren.Windows.Forms.ThbgmPlayer
       OnPlayerStatusChanged(EventArgs.Empty);
     }
 
-    private double GetVolumeInPercent()
+    private double GetVolumeRatio()
     {
       // This maps the track bar onto 0..1; at the default 75 of 0..100 it gives 0.75.
       return ((double) (trackBarVolume.Value - trackBarVolume.Minimum)) / ((double) (trackBarVolume.Maximum - trackBarVolume.Minimum));
@@ -513,7 +513,7 @@ namespace Selraren.Windows.Forms.ThbgmPlayer
         return;
 
       // The player takes 0..100; a ratio of 0.755 truncates to 75.
-      player.Volume = (int) ((double) 100 * this.GetVolumeInPercent());
+      player.Volume = (int) ((double) 100 * this.GetVolumeRatio());
     }
 
     private void DisableStopButton()

@@ -772,16 +772,16 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
     protected override void OnPaint(PaintEventArgs e)
     {
       var g = e.Graphics;
-      var useAntiAlias = false;
+      var showEveryTick = false;
 
       g.Clear(SystemColors.AppWorkspace);
 
       g.InterpolationMode = InterpolationMode.HighQualityBicubic;
       g.SmoothingMode = SmoothingMode.AntiAlias;
 
-      // Every 10 s tick is labelled once ticks are more than 4 px apart (above 0.4 px/s).
-      // Otherwise only whole minutes get a label.
-      useAntiAlias = (40 < PixelsPerSecondScale * 10);
+      // Every 10 s tick is drawn and labelled once ticks are more than 40 px apart (above 4 px/s).
+      // Otherwise only whole minutes get one.
+      showEveryTick = (40 < PixelsPerSecondScale * 10);
 
       // Ticks left of the view are skipped. The loop ends at the first tick past the ruler's
       // width.
@@ -797,7 +797,7 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
 
         px += XAxisRulerBounds.Left; // offset
 
-        if (useAntiAlias || sec % 60 == 0) {
+        if (showEveryTick || sec % 60 == 0) {
           g.DrawLine(SystemPens.ControlText, px, XAxisRulerBounds.Bottom - 4, px, XAxisRulerBounds.Bottom);
           g.DrawString(TimeSpan.FromSeconds(sec).ToString(@"mm\:ss"), DefaultFont, SystemBrushes.ControlText, px, XAxisRulerBounds.Bottom - 16);
         }
@@ -1063,11 +1063,11 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
           var waveFormLeft = new PointF[bmpWidth];
           var waveFormRight = new PointF[bmpWidth];
 
-          const int pixelsPerSecondScaleMagnifilcation = 1000;
+          const int millisecondsPerSecond = 1000;
 
           // scale is pixels per 25 ms part: 25 × px/s / 1000. At 2 px/s each part is 0.05 px, so
           // about 20 parts share one pixel.
-          var scale = (WaveForm.WaveFormPartLengthInMilliseconds * PixelsPerSecondScale) / pixelsPerSecondScaleMagnifilcation;
+          var scale = (WaveForm.WaveFormPartLengthInMilliseconds * PixelsPerSecondScale) / millisecondsPerSecond;
 
           for (var i = 0; i < bmpWidth; i++) {
             waveFormLeft[i] = new PointF(i, waveFormBoundsHalfHeight);
@@ -1121,7 +1121,7 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
                   waveFormRight[j] = new PointF(
                     j,
                     Math.Max(
-                      waveFormLeft[j].Y,
+                      waveFormRight[j].Y,
                       waveFormBoundsHalfHeight + samplesRight[k] * waveFormBoundsHalfHeight
                     )
                   );
