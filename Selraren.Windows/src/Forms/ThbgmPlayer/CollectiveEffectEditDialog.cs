@@ -192,7 +192,7 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
           case FadingCurveType.Logarithmic:
             this.numericUpDownFadingCurveCoefficient.Enabled = true;
             // Exponential and logarithmic curves default to 10; trigonometric defaults to 1.
-            this.numericUpDownFadingCurveCoefficient.Value = 1.0m * 10;
+            this.numericUpDownFadingCurveCoefficient.Value = 10m;
             break;
           case FadingCurveType.Trigonometrical:
             this.numericUpDownFadingCurveCoefficient.Enabled = true;

@@ -22,9 +22,9 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
     {
       return string.Format("{0}:{1:D2}:{2:D2}.{3:D3}",
                            (int) val.TotalHours,
-                           (int) val.Minutes,
-                           (int) val.Seconds,
-                           (int) val.Milliseconds);
+                           val.Minutes,
+                           val.Seconds,
+                           val.Milliseconds);
     }
 
     /// <summary>

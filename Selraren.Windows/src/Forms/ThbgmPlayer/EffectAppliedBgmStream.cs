@@ -232,9 +232,9 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
                   var leftSample = (ushort)(short)left;
                   var rightSample = (ushort)(short)right;
 
-                  *(ptr++) = (byte)((leftSample >> (sizeof(byte) * 0)) & 0xff);
+                  *(ptr++) = (byte)(leftSample & 0xff);
                   *(ptr++) = (byte)((leftSample >> 8) & 0xff);
-                  *(ptr++) = (byte)((rightSample >> (sizeof(byte) * 0)) & 0xff);
+                  *(ptr++) = (byte)(rightSample & 0xff);
                   *(ptr++) = (byte)((rightSample >> 8) & 0xff);
 
                   loopedOffset += sizeof(short) * 2;
@@ -262,7 +262,7 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
         Array.Clear(this.buffer, 0, this.buffer.Length); // clear all buffer
       else {
         for (long i = fadingRemain; i < this.bufferRemain; i++) // clear partially (fading out)
-          this.buffer[i] = (byte)0;
+          this.buffer[i] = 0;
       }
 
       var trailingSilenceEnd = fadingEnd + this.Format.ToAlignedByteCount(effect.TrailingSilenceLength);

@@ -203,9 +203,9 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
       labelTotalLength.Text = string.Format(
         @"{0:D}:{1:D2}:{2:D2}.{3:D3}",
         (int)effect.TotalLength.TotalHours,
-        (int)effect.TotalLength.Minutes,
-        (int)effect.TotalLength.Seconds,
-        (int)effect.TotalLength.Milliseconds
+        effect.TotalLength.Minutes,
+        effect.TotalLength.Seconds,
+        effect.TotalLength.Milliseconds
       );
     }
 

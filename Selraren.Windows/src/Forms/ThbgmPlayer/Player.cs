@@ -221,7 +221,7 @@ namespace Selraren.Windows.Forms.ThbgmPlayer
         RejectDisposed();
 
         // The zoom scale is clamped to -1..5, so 9 becomes 5 and -3 becomes -1.
-        waveFormView.ZoomScale = Math.Min(Math.Max(value, -1), 5);
+        waveFormView.ZoomScale = Math.Min(Math.Max(value, WaveFormView.ZoomScaleMin), WaveFormView.ZoomScaleMax);
       }
     }
 
@@ -504,7 +504,7 @@ namespace Selraren.Windows.Forms.ThbgmPlayer
     private double GetVolumeRatio()
     {
       // This maps the track bar onto 0..1; at the default 75 of 0..100 it gives 0.75.
-      return ((double) (trackBarVolume.Value - trackBarVolume.Minimum)) / ((double) (trackBarVolume.Maximum - trackBarVolume.Minimum));
+      return (double) (trackBarVolume.Value - trackBarVolume.Minimum) / (trackBarVolume.Maximum - trackBarVolume.Minimum);
     }
 
     private void SetPlayerVolume()
@@ -513,7 +513,7 @@ namespace Selraren.Windows.Forms.ThbgmPlayer
         return;
 
       // The player takes 0..100; a ratio of 0.755 truncates to 75.
-      player.Volume = (int) ((double) 100 * this.GetVolumeRatio());
+      player.Volume = (int) (100 * this.GetVolumeRatio());
     }
 
     private void DisableStopButton()

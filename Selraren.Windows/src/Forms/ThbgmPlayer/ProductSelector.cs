@@ -112,7 +112,7 @@ namespace Selraren.Windows.Forms.ThbgmPlayer {
       try {
         // A null or non-string[] payload throws and is swallowed, so the drop is ignored. The
         // finally block still runs the base handler.
-        var files = ((string[])drgevent.Data.GetData(DataFormats.FileDrop, false));
+        var files = (string[])drgevent.Data.GetData(DataFormats.FileDrop, false);
 
         if (0 < files.Length)
           SetBgmSourcePath(files[0], true);
